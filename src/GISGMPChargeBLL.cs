@@ -5,10 +5,8 @@ using System.Web;
 using IS.Core.Data;
 using IS.GTNExpert.BLL.GISGMP.CreateStrategy.GISGMPCharge;
 using IS.GTNExpert.BLL.GISGMP.Interface;
-using IS.GTNExpert.BLL.GISGMP.Mapping;
 using IS.GTNExpert.BLL.NSI;
 using IS.GTNExpert.BLL.NSI.Interface;
-using IS.GTNExpert.Core;
 using IS.GTNExpert.Core.Data;
 using IS.GTNExpert.Core.Data.Consts;
 using IS.GTNExpert.DAL.Common;
@@ -16,24 +14,16 @@ using IS.GTNExpert.DAL.EPGU;
 using IS.GTNExpert.DAL.EPGU.Interface;
 using IS.GTNExpert.DAL.GISGMP;
 using IS.GTNExpert.DAL.GISGMP.Interface;
-using IS.GTNExpert.DAL.NSI;
-using IS.GTNExpert.DAL.Operation;
 using IS.GTNExpert.Platform.BLL;
 using IS.GTNExpert.Platform.BLL.Common;
 using IS.GTNExpert.Platform.BLL.GetItemStrategy;
-using IS.GTNExpert.Platform.BLL.Infrastructure;
 using IS.GTNExpert.Platform.BLL.Param;
-using IS.GTNExpert.Platform.BLL.RowPermissionFilter;
 using IS.GTNExpert.Platform.Common;
 using IS.GTNExpert.Platform.Core.Data;
 using IS.GTNExpert.Platform.Core.Data.Enum;
-using IS.GTNExpert.Platform.Core.Data.Enum.AuxFunctionRole;
 using IS.GTNExpert.Platform.Core.Data.Infrastructure.ParamQuery;
 using IS.GTNExpert.Platform.DAL.Common;
-using IS.GTNExpert.Platform.DAL.Common.Mapping;
-using IS.GTNExpert.Platform.DAL.Common.UoW;
 using IS.GTNExpert.DAL.Common;
-using IS.GTNExpert.DAL.Common.Mapping.NSI;
 namespace IS.GTNExpert.BLL.GISGMP
 {
   /// <summary>

@@ -3,7 +3,6 @@ using IS.GTNExpert.DAL.Common;
 using IS.GTNExpert.DAL.GISGMP;
 using IS.GTNExpert.Platform.BLL.Validate;
 using IS.GTNExpert.Platform.Core.Data;
-using IS.GTNExpert.Platform.Core.Data.Infrastructure;
 using IS.GTNExpert.Platform.DAL.Common;
 using System;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using IS.GTNExpert.DAL.Common;
-using IS.GTNExpert.DAL.Common.AbstractPaymentSmevMethodsServiceReference;
-using IS.GTNExpert.DAL.Common.GISGMPExportReference;
 using IS.GTNExpert.DAL.GISGMP;
 using IS.GTNExpert.DAL.GISGMP.Interface;
 using IS.GTNExpert.Core.Data;
@@ -11,10 +9,7 @@ using IS.GTNExpert.Platform.BLL.Interface;
 using IS.GTNExpert.Platform.BLL.Param;
 using IS.GTNExpert.Platform.Common;
 using IS.GTNExpert.Platform.Core.Data;
-using IS.GTNExpert.Platform.Core.Data.Code;
 using IS.GTNExpert.Platform.Core.Data.Enum;
-using IS.GTNExpert.Platform.Core.Data.Infrastructure;
-using IS.GTNExpert.Platform.Core.Data.Infrastructure.Reports;
 using IS.GTNExpert.Platform.DAL.Common;
 
 namespace IS.GTNExpert.BLL.GISGMP

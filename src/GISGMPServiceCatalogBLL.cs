@@ -1,21 +1,16 @@
 using System.Collections.Generic;
 using IS.GTNExpert.BLL.NSI;
-using IS.GTNExpert.BLL.NSI.Common.Enum;
 using IS.GTNExpert.Core.Data;
 using IS.GTNExpert.Core.Data.Consts;
 using IS.GTNExpert.DAL.GISGMP;
 using IS.GTNExpert.DAL.GISGMP.Interface;
 using IS.GTNExpert.Platform.BLL;
 using IS.GTNExpert.Platform.BLL.Common;
-using IS.GTNExpert.Platform.BLL.Infrastructure;
 using IS.GTNExpert.Platform.BLL.Param;
 using IS.GTNExpert.Platform.Common;
 using IS.GTNExpert.Platform.Core.Data;
 using IS.GTNExpert.Platform.Core.Data.Enum;
-using IS.GTNExpert.Platform.Core.Data.Infrastructure;
-using IS.GTNExpert.Platform.Core.Data.Infrastructure.Reports;
 using IS.GTNExpert.Platform.DAL.Common;
-using IS.GTNExpert.DAL.Common.GISGMPReference;
 using IS.GTNExpert.DAL.SMEV;
 using System.Runtime.CompilerServices;
 

@@ -1,5 +1,4 @@
 using IS.GTNExpert.BLL.Common;
-using IS.GTNExpert.BLL.NSI.Common.Enum;
 using IS.GTNExpert.Core.Data;
 using IS.GTNExpert.Core.Data.Consts;
 using IS.GTNExpert.DAL.Common;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using IS.GTNExpert.Core.Data;
 using IS.GTNExpert.Platform.BLL;
-using IS.GTNExpert.Platform.Core.Data.Datasources;
 using IS.GTNExpert.Platform.Core.Data.Infrastructure.ParamQuery;
 using IS.GTNExpert.Platform.DAL.Common;
 using IS.GTNExpert.DAL.GISGMP;
