@@ -14,14 +14,13 @@ using Xunit;
 
 namespace GISGMP.Tests
 {
-    /// <summary>
-    /// Base of the tests: the database of GISGMP_DB with default options, an empty SMEV stand-in and a plain user.
-    /// </summary>
+    // Base of the tests: the database of GISGMP_DB with default options, an empty SMEV stand-in and a plain user.
     public abstract class DbTest
     {
         private static int counter;
         protected static readonly List<UserRights> Rights = new List<UserRights>();
         protected static readonly BaseParamValidate NoParam = new BaseParamValidate();
+        protected static readonly QueryParamDeserialize NoService = new QueryParamDeserialize("{\"isEnabledService\":false}");
 
         protected DbTest()
         {
@@ -76,9 +75,7 @@ namespace GISGMP.Tests
             }
         }
 
-        /// <summary>
-        /// A stored charge of today for 100 with a new UIN and a new legal entity as owner
-        /// </summary>
+        // A stored charge of today for 100 with a new UIN and a new legal entity as owner.
         protected static GISGMPCharge AddCharge(Action<GISGMPCharge> setup = null)
         {
             var charge = new GISGMPCharge() { BillSupplierBillID = NewUin(), BillDate = DateTime.Today, Money = 100m, Person_Id = Add(new Person()).Id };
@@ -89,9 +86,6 @@ namespace GISGMP.Tests
             return Add(charge);
         }
 
-        /// <summary>
-        /// A stored operation of a new inspectorate
-        /// </summary>
         protected static Operation AddOperation(long inspectorateCode = 1, long operationType_Id = 1)
         {
             var inspectorate = Add(new Inspectorate() { Code = inspectorateCode, Name = "Инспекция " + NewUin() });

@@ -16,25 +16,24 @@ namespace GISGMP.Tests
         [Fact]
         public void SaveCreatesAndUpdatesCharge()
         {
-            var personId = Add(new Person()).Id;
+            var charge = new GISGMPCharge() { BillSupplierBillID = NewUin(), BillDate = DateTime.Today, Money = 150m, Person_Id = Add(new Person()).Id };
+            ResultSave created;
             using (var uow = new UnitOfWork())
             {
-                var charge = new GISGMPCharge() { BillSupplierBillID = NewUin(), BillDate = DateTime.Today, Money = 150m, Person_Id = personId };
-                var created = new GISGMPChargeBLL(Rights, uow).SaveWithPrepareItem(charge, ExecuteType.Create, Param("{\"isEnabledService\":false}"), NoParam);
-                Assert.True(created.IsSaved, created.Message);
-
-                var item = Load<GISGMPCharge>(created.Id);
-                item.Money = 250m;
-                item.SrvCode = "S2";
-                using (var uow2 = new UnitOfWork())
-                {
-                    Assert.True(new GISGMPChargeBLL(Rights, uow2).SaveWithPrepareItem(item, ExecuteType.Update, Param("{\"isEnabledService\":false}"), NoParam).IsSaved);
-                }
-                var stored = Load<GISGMPCharge>(created.Id);
-                Assert.Equal(250m, stored.Money);
-                Assert.Equal("S2", stored.SrvCode);
-                Assert.Equal(charge.BillSupplierBillID, stored.BillSupplierBillID);
+                created = new GISGMPChargeBLL(Rights, uow).SaveWithPrepareItem(charge, ExecuteType.Create, NoService, NoParam);
             }
+            Assert.True(created.IsSaved, created.Message);
+            var item = Load<GISGMPCharge>(created.Id);
+            item.Money = 250m;
+            item.SrvCode = "S2";
+            using (var uow = new UnitOfWork())
+            {
+                Assert.True(new GISGMPChargeBLL(Rights, uow).SaveWithPrepareItem(item, ExecuteType.Update, NoService, NoParam).IsSaved);
+            }
+            var stored = Load<GISGMPCharge>(created.Id);
+            Assert.Equal(250m, stored.Money);
+            Assert.Equal("S2", stored.SrvCode);
+            Assert.Equal(charge.BillSupplierBillID, stored.BillSupplierBillID);
         }
 
         [Fact]
@@ -48,7 +47,7 @@ namespace GISGMP.Tests
                 Assert.False(result.IsSaved);
                 Assert.Contains("isEnabledService", result.Message);
 
-                result = bll.SaveWithPrepareItem(new GISGMPCharge() { BillSupplierBillID = uin, PackageId = "pkg" }, ExecuteType.Create, Param("{\"isEnabledService\":false}"), NoParam);
+                result = bll.SaveWithPrepareItem(new GISGMPCharge() { BillSupplierBillID = uin, PackageId = "pkg" }, ExecuteType.Create, NoService, NoParam);
                 Assert.Contains("в обработке", result.Message);
                 Assert.Contains("Сумма должна быть больше 0!", result.Message);
                 Assert.Contains("Не заполнено поле Владелец!", result.Message);
@@ -68,12 +67,12 @@ namespace GISGMP.Tests
         {
             SetOption(223, "1");
             var personId = Add(new Person()).Id;
-            foreach (var (pguId, json, expected) in new[] { ("pgu", "{\"isEnabledService\":false,\"paymentGroupId\":2}", (int?)0), ("pgu", "{\"isEnabledService\":false}", 30), ("x?ExamineePassword=1", "{\"isEnabledService\":false}", 5) })
+            foreach (var (pguId, group, expected) in new[] { ("pgu", 2, (int?)0), ("pgu", 1, 30), ("x?ExamineePassword=1", 2, 5) })
             {
                 using (var uow = new UnitOfWork())
                 {
                     var charge = new GISGMPCharge() { BillSupplierBillID = NewUin(), BillDate = DateTime.Today, Money = 1m, Person_Id = personId, PguId = pguId, MultiplierSize = 5 };
-                    var result = new GISGMPChargeBLL(Rights, uow).SaveWithPrepareItem(charge, ExecuteType.Create, Param(json), NoParam);
+                    var result = new GISGMPChargeBLL(Rights, uow).SaveWithPrepareItem(charge, ExecuteType.Create, Param("{\"isEnabledService\":false,\"paymentGroupId\":" + group + "}"), NoParam);
                     Assert.Equal(expected, Load<GISGMPCharge>(result.Id).MultiplierSize);
                 }
             }
@@ -130,7 +129,7 @@ namespace GISGMP.Tests
                 item.ChangeStatus = status;
                 using (var uow = new UnitOfWork())
                 {
-                    Assert.True(new GISGMPChargeBLL(Rights, uow).SaveWithPrepareItem(item, ExecuteType.Update, Param("{\"isEnabledService\":false}"), NoParam).IsSaved);
+                    Assert.True(new GISGMPChargeBLL(Rights, uow).SaveWithPrepareItem(item, ExecuteType.Update, NoService, NoParam).IsSaved);
                 }
                 return Load<GISGMPCharge>(charge.Id);
             };
@@ -149,7 +148,7 @@ namespace GISGMP.Tests
             var cancelled = Load<GISGMPCharge>(AddCharge(x => x.ChangeStatus = "3").Id);
             using (var uow = new UnitOfWork())
             {
-                var error = Assert.Throws<Exception>(() => new GISGMPChargeBLL(Rights, uow).SaveWithPrepareItem(cancelled, ExecuteType.Update, Param("{\"isEnabledService\":false}"), NoParam));
+                var error = Assert.Throws<Exception>(() => new GISGMPChargeBLL(Rights, uow).SaveWithPrepareItem(cancelled, ExecuteType.Update, NoService, NoParam));
                 Assert.StartsWith("Запрещено изменять аннулированные начисления.", error.Message);
             }
         }
@@ -259,7 +258,7 @@ namespace GISGMP.Tests
             {
                 using (var uow = new UnitOfWork())
                 {
-                    return new GISGMPChargeBLL(Rights, uow, new GISGMPChargeValidateRightItem()).SaveWithPrepareItem(Load<GISGMPCharge>(charge.Id), ExecuteType.Update, Param("{\"isEnabledService\":false}"), NoParam);
+                    return new GISGMPChargeBLL(Rights, uow, new GISGMPChargeValidateRightItem()).SaveWithPrepareItem(Load<GISGMPCharge>(charge.Id), ExecuteType.Update, NoService, NoParam);
                 }
             };
             Current.Inspectorate_Id = AddOperation().Inspectorate_Id;
