@@ -23,7 +23,6 @@ using IS.GTNExpert.Platform.Core.Data;
 using IS.GTNExpert.Platform.Core.Data.Enum;
 using IS.GTNExpert.Platform.Core.Data.Infrastructure.ParamQuery;
 using IS.GTNExpert.Platform.DAL.Common;
-using IS.GTNExpert.DAL.Common;
 namespace IS.GTNExpert.BLL.GISGMP
 {
   /// <summary>

@@ -27,16 +27,7 @@ namespace IS.GTNExpert.Platform.Core.Data.Infrastructure.ParamQuery
         public long? GetLong(string name)
         {
             JsonElement value;
-            long result;
-            if (!values.TryGetValue(name, out value))
-            {
-                return null;
-            }
-            if (value.ValueKind == JsonValueKind.Number)
-            {
-                return value.GetInt64();
-            }
-            return value.ValueKind == JsonValueKind.String && long.TryParse(value.GetString(), out result) ? result : (long?)null;
+            return values.TryGetValue(name, out value) && value.ValueKind == JsonValueKind.Number ? value.GetInt64() : (long?)null;
         }
 
         /// <summary>
@@ -45,16 +36,7 @@ namespace IS.GTNExpert.Platform.Core.Data.Infrastructure.ParamQuery
         public bool? GetBool(string name)
         {
             JsonElement value;
-            bool result;
-            if (!values.TryGetValue(name, out value))
-            {
-                return null;
-            }
-            if (value.ValueKind == JsonValueKind.True || value.ValueKind == JsonValueKind.False)
-            {
-                return value.GetBoolean();
-            }
-            return value.ValueKind == JsonValueKind.String && bool.TryParse(value.GetString(), out result) ? result : (bool?)null;
+            return values.TryGetValue(name, out value) && (value.ValueKind == JsonValueKind.True || value.ValueKind == JsonValueKind.False) ? value.GetBoolean() : (bool?)null;
         }
     }
 }
