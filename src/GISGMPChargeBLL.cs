@@ -426,7 +426,7 @@ namespace IS.GTNExpert.BLL.GISGMP
           charge.Operation_Id = null;
           // When there are no new charges, the last unbound old charge is the final save and must
           // turn the flag off; when there are new charges, the last of those does it instead.
-          if (i == oldCharge_Id.Length - 1 && charge_Id == null)
+          if (i == oldCharge_Id.Length - 1 && (charge_Id == null || charge_Id.Length == 0))
           {
             IsChangeWithoutSave = false;
           }

@@ -59,10 +59,10 @@ namespace IS.GTNExpert.BLL.GISGMP
             {
                 try
                 {
-                    // The service agent is only created when no payments were supplied and the
-                    // configured version allows a request, either always or only for a manual
+                    // The service agent is created when payments or quittances are to be requested
+                    // and the configured version allows a request, either always or only for a manual
                     // request.
-                    if (paymentlistIn==null)
+                    if (paymentlistIn==null || quittancelistIn==null)
                     {
                         if ((GISGMPHelper.CheckVersionGisGmpFromVersionSmev(GISGMPModificationParam,true,false,false))
                             ||
@@ -138,8 +138,7 @@ namespace IS.GTNExpert.BLL.GISGMP
                 try
                 {
                     // Confirmations are requested only when none were supplied, under the same
-                    // version and manual rules as the payments. If payments were supplied and
-                    // confirmations were not, the agent is still null here and the request throws.
+                    // version and manual rules as the payments.
                     if (quittancelistIn == null)
                     {
                         if ((GISGMPHelper.CheckVersionGisGmpFromVersionSmev(GISGMPModificationParam, true, false, false))

@@ -223,7 +223,7 @@ namespace GISGMP.Tests
 
             using (var uow = new UnitOfWork())
             {
-                new GISGMPChargeBLL(Rights, uow).BindChargesToOperation(null, new[] { bound[0].Id }, newOperation.Id);
+                new GISGMPChargeBLL(Rights, uow).BindChargesToOperation(new long[0], new[] { bound[0].Id }, newOperation.Id);
             }
             Assert.Null(Load<GISGMPCharge>(bound[0].Id).Operation_Id);
         }

@@ -54,13 +54,17 @@ namespace GISGMP.Tests
 
             var cheap = AddCharge(x => x.PguId = "pgu-" + x.BillSupplierBillID);
             var early = AddCharge(x => x.PguId = "pgu-" + x.BillSupplierBillID);
+            Quittances.Add(new GISGMPQuittance() { SupplierBillID = cheap.BillSupplierBillID, Status = 3 });
             using (var uow = new UnitOfWork())
             {
                 var bll = NewBLL(uow);
                 bll.LoadGISGMPPaymentByCharge(new List<GISGMPPayment>() { Payment(cheap.BillSupplierBillID, 99m, DateTime.Today), Payment(early.BillSupplierBillID, 100m, DateTime.Today.AddDays(-1)) },
-                    new List<GISGMPQuittance>() { new GISGMPQuittance() { SupplierBillID = cheap.BillSupplierBillID, Status = 3 } }, cheap.BillSupplierBillID, false, out quittanceList, out paymentList, out created);
+                    null, cheap.BillSupplierBillID, false, out quittanceList, out paymentList, out created);
                 Assert.Equal(0, created);
+                Assert.Equal(2, paymentList.Count);
+                Assert.Single(uow.Context.Set<GISGMPQuittance>().Where(x => x.SupplierBillID == cheap.BillSupplierBillID));
             }
+            Assert.Equal(3, Assert.Single(quittanceList).Status);
             Assert.Equal(0, StatementStatuses(cheap.PguId) + StatementStatuses(early.PguId));
         }
 
