@@ -343,9 +343,13 @@ namespace IS.GTNExpert.BLL.GISGMP
         return true;
       }
       var service = dao.GetByCode(item.SrvCode);
+      // A charge without a known service has no service to match against the payer type.
+      if (service == null)
+      {
+        return true;
+      }
 
-      // A known person takes precedence over the statement PguId; if the service code is not
-      // found, the method falls through and returns false.
+      // A known person takes precedence over the statement PguId.
       if (item.Person_Id != null && service != null)
       {
         var personView = PersonViewBLL.GetById((long)item.Person_Id);

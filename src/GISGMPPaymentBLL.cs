@@ -206,13 +206,13 @@ namespace IS.GTNExpert.BLL.GISGMP
                     return result;
                 }
 
-                // The client is created before the version check; if that check fails, the method
-                // returns without closing it.
+                // The client is created before the version check and closed when that check fails.
                 SMEVServiceClient smevServiceClient = new SMEVAgent().GetSMEVServiceClient();
 
                 valiadteResult = VersionVerifier.CheckServiceVersion();
                 if (!valiadteResult.IsValidate)
                 {
+                    smevServiceClient.Close();
                     result.SetError(valiadteResult.Message);
                     return result;
                 }
@@ -274,6 +274,7 @@ namespace IS.GTNExpert.BLL.GISGMP
                 valiadteResult = VersionVerifier.CheckServiceVersion();
                 if (!valiadteResult.IsValidate)
                 {
+                    smevServiceClient.Close();
                     result.SetError(valiadteResult.Message);
                     return result;
                 }
@@ -298,8 +299,8 @@ namespace IS.GTNExpert.BLL.GISGMP
         }
 
         /// <summary>
-        /// Sends the request only for versions that support the new scheme and closes the client
-        /// afterwards; otherwise it sets an error and leaves the client open.
+        /// Sends the request only for versions that support the new scheme, otherwise it sets an
+        /// error; the client is closed either way.
         /// </summary>
         protected void RequestPaymentsByPayment(string payment_Id, ResultSave resultSave, SMEVServiceClient client)
         {
@@ -307,11 +308,18 @@ namespace IS.GTNExpert.BLL.GISGMP
 
             if (GISGMPHelper.VersionCheckingForNewChangeScheme(versionGISGMP))
             {
-                client.RequestPaymentsByPayment(payment_Id, Current.Inspector_Id);
-                client.Close();
+                try
+                {
+                    client.RequestPaymentsByPayment(payment_Id, Current.Inspector_Id);
+                }
+                finally
+                {
+                    client.Close();
+                }
                 return;
             }
 
+            client.Close();
             resultSave.SetError("Версия ГИС ГМП " + versionGISGMP + " не поддерживает метод запроса платежей по УИП.");
         }
 
@@ -321,11 +329,18 @@ namespace IS.GTNExpert.BLL.GISGMP
 
             if (GISGMPHelper.VersionCheckingForNewChangeScheme(versionGISGMP))
             {
-                client.RequestPaymentsByPayerIdentifier(payerIdentifier, Current.Inspector_Id);
-                client.Close();
+                try
+                {
+                    client.RequestPaymentsByPayerIdentifier(payerIdentifier, Current.Inspector_Id);
+                }
+                finally
+                {
+                    client.Close();
+                }
                 return;
             }
 
+            client.Close();
             resultSave.SetError("Версия ГИС ГМП " + versionGISGMP + " не поддерживает метод запроса платежей по документу, удостоверяющему личность.");
         }
 
@@ -354,8 +369,8 @@ namespace IS.GTNExpert.BLL.GISGMP
 
             if (list.Select(x => new { Sum = x.Money, Date = x.PaymentTypePaymentDate }).Distinct().Count() > 1)
             {
-                // Assumes every payment has a payment date; Value throws when it is missing.
-                message += (": " + string.Join(", ", list.Select(x => string.Format("с датой оплаты {0} на сумму {1}", x.PaymentTypePaymentDate.Value.ToShortDateString(), x.Money)).ToArray()));
+                // A payment without a payment date is listed with an empty date.
+                message += (": " + string.Join(", ", list.Select(x => string.Format("с датой оплаты {0} на сумму {1}", x.PaymentTypePaymentDate?.ToShortDateString(), x.Money)).ToArray()));
 
             } 
 

@@ -189,6 +189,8 @@ namespace GISGMP.Tests
         [Fact]
         public void DeleteOperationReferenceDetachesOnlyAnnulledCharge()
         {
+            SetOption(108, "1");
+            Add(new GISGMPServiceCatalog() { Code = NewUin(), PersonTypeGroup = 3 });
             var operation = AddOperation();
             var annulled = AddCharge(x => { x.Operation_Id = operation.Id; x.IsSended = true; x.ChangeStatus = "3"; });
             var active = AddCharge(x => { x.Operation_Id = operation.Id; x.IsSended = true; });

@@ -151,7 +151,7 @@ namespace GISGMP.Tests
             Add(new GISGMPPayment() { PaymentTypePaymentIdentificationDataTypeSystemIdentifier = uip, PaymentTypePaymentDate = DateTime.Today, Money = 5m });
             var differing = Add(Payment(NewUin(), 5m, new DateTime(2020, 1, 2)));
             var differingUip = differing.PaymentTypePaymentIdentificationDataTypeSystemIdentifier;
-            Add(new GISGMPPayment() { PaymentTypePaymentIdentificationDataTypeSystemIdentifier = differingUip, PaymentTypePaymentDate = differing.PaymentTypePaymentDate, Money = 7m });
+            Add(new GISGMPPayment() { PaymentTypePaymentIdentificationDataTypeSystemIdentifier = differingUip, Money = 7m });
             using (var uow = new UnitOfWork())
             {
                 var fake = new FakeGISGMPPaymentBLL(Rights, uow);

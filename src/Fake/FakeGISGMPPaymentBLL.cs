@@ -64,9 +64,9 @@ namespace IS.GTNExpert.BLL.GISGMP.Fake
             // identical copies get just the count, e.g. "Найдено 2 платежей ГИС ГМП с УИП ...".
             if (gisgmpPaymentList.Select(x => new { x.Money, x.PaymentTypePaymentDate }).Distinct().Count() > 1)
             {
-                // PaymentTypePaymentDate.Value throws if any duplicate has no payment date.
+                // A duplicate without a payment date is listed with an empty date.
                 message += ": " + string.Join(", "
-                , gisgmpPaymentList.Select(x => string.Format("с датой оплаты {0} на сумму {1}", x.PaymentTypePaymentDate.Value.ToShortDateString(), x.Money))
+                , gisgmpPaymentList.Select(x => string.Format("с датой оплаты {0} на сумму {1}", x.PaymentTypePaymentDate?.ToShortDateString(), x.Money))
                     .ToArray());
             }
 
