@@ -350,13 +350,13 @@ namespace IS.GTNExpert.BLL.GISGMP
       }
 
       // A known person takes precedence over the statement PguId.
-      if (item.Person_Id != null && service != null)
+      if (item.Person_Id != null)
       {
         var personView = PersonViewBLL.GetById((long)item.Person_Id);
         return CheckServiceByPersonTypeFromPerson(service, personView.PersonGroupName);
       }
 
-      if (item.PguId != null && service != null)
+      if (item.PguId != null)
       {
         var daoSt = GetDAOFactory().GetDAO<EPGUStatementViewDAO, IEPGUStatementViewDAO>();
         var statementView = daoSt.GetByPguId(item.PguId);
