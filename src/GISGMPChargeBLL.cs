@@ -61,8 +61,7 @@ namespace IS.GTNExpert.BLL.GISGMP
         {
           // The BLL is created on first use and shares this instance's rights and unit of work;
           // deletes through it are not saved on their own.
-          var personBLL = new PersonBLL(this._userRights, uow) { IsDeleteWithoutSave = true };
-          this.personBLL = personBLL;
+          this.personBLL = new PersonBLL(this._userRights, uow) { IsDeleteWithoutSave = true };
         }
         return personBLL;
       }
@@ -92,8 +91,7 @@ namespace IS.GTNExpert.BLL.GISGMP
       {
         if (physicalPersonBLL == null)
         {
-          var physicalPersonBLL = new PhysicalPersonBLL(this._userRights, uow) { IsDeleteWithoutSave = true };
-          this.physicalPersonBLL = physicalPersonBLL;
+          this.physicalPersonBLL = new PhysicalPersonBLL(this._userRights, uow) { IsDeleteWithoutSave = true };
         }
         return this.physicalPersonBLL;
       }
@@ -208,7 +206,7 @@ namespace IS.GTNExpert.BLL.GISGMP
       {
         result.AddError("Нельзя изменять начисление, т.к. оно находится в статусе \"в обработке\". Дождитесь окончания обработки начисления в ГИС ГМП!");
       }
-      if (item.Money <= (decimal)0)
+      if (item.Money <= 0)
       {
         result.AddError("Сумма должна быть больше 0!");
       }

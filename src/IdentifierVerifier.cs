@@ -114,7 +114,7 @@ namespace IS.GTNExpert.BLL.GISGMP
                 }
                 else
                 {
-                    charge = new GISGMPChargeBLL(param.UserRights, (IS.GTNExpert.Platform.DAL.Common.UnitOfWorkBase)uow, param.Inspector, param.Inspectorate).GetByBillSupplierBillID(billSupplierBillID);
+                    charge = new GISGMPChargeBLL(param.UserRights, uow, param.Inspector, param.Inspectorate).GetByBillSupplierBillID(billSupplierBillID);
                 }
 
                 // A match that is the charge being saved is not a duplicate.
