@@ -55,23 +55,23 @@ namespace IS.GTNExpert.BLL.GISGMP
             // One row per group, five columns: name, charge count, total amount, matched count,
             // matched amount. Row count equals group count, so the code 0 group fits in the final
             // row.
-            object[,] reportYears = new object[groupCharges.Count(), 5];
+            object[,] reportRows = new object[groupCharges.Count(), 5];
             int i = 0;
 
             // Groups are enumerated again here; the query above is not materialized, so each pass
             // re-runs the grouping over the fetched list.
             foreach (var chargeGroups in groupCharges.Where(x => x.Key != 0))
             {
-                reportYears[i, 0] = chargeGroups.Select(x => x.InspectorateName).First();
-                reportYears[i, 1] = chargeGroups.Count();
-                reportYears[i, 2] = chargeGroups.Sum(x => x.BillTotalAmountMoney);
+                reportRows[i, 0] = chargeGroups.Select(x => x.InspectorateName).First();
+                reportRows[i, 1] = chargeGroups.Count();
+                reportRows[i, 2] = chargeGroups.Sum(x => x.BillTotalAmountMoney);
                 // A charge counts as matched when its status text is non-blank and differs from
                 // "Не сквитировано". The comparison is exact and case-sensitive.
                 var chargesWithStatus = chargeGroups.Where(x => !(string.IsNullOrWhiteSpace(x.QuittanceStatusText) || x.QuittanceStatusText.Equals("Не сквитировано")));
                 // Column 4 (matched amount) is filled before column 3 (matched count); the column
                 // order in the array is what readers rely on.
-                reportYears[i, 4] = chargesWithStatus.Sum(x => x.BillTotalAmountMoney);
-                reportYears[i, 3] = chargesWithStatus.Count();
+                reportRows[i, 4] = chargesWithStatus.Sum(x => x.BillTotalAmountMoney);
+                reportRows[i, 3] = chargesWithStatus.Count();
                 i++;
             }
 
@@ -81,14 +81,14 @@ namespace IS.GTNExpert.BLL.GISGMP
             {
                 // Same five columns as the loop, taken from the code 0 group, placed at index i,
                 // which equals the number of non-zero groups.
-                reportYears[i, 0] = analyzeChargesByInspector.Select(x => x.InspectorateName).First();
-                reportYears[i, 2] = analyzeChargesByInspector.Sum(x => x.BillTotalAmountMoney);
-                reportYears[i, 1] = analyzeChargesByInspector.Count();
+                reportRows[i, 0] = analyzeChargesByInspector.Select(x => x.InspectorateName).First();
+                reportRows[i, 2] = analyzeChargesByInspector.Sum(x => x.BillTotalAmountMoney);
+                reportRows[i, 1] = analyzeChargesByInspector.Count();
                 var chargesByInspectorWithStatus = analyzeChargesByInspector.Where(x => !(string.IsNullOrWhiteSpace(x.QuittanceStatusText) || x.QuittanceStatusText.Equals("Не сквитировано")));
-                reportYears[i, 4] = chargesByInspectorWithStatus.Sum(x => x.BillTotalAmountMoney);
-                reportYears[i, 3] = chargesByInspectorWithStatus.Count();
+                reportRows[i, 4] = chargesByInspectorWithStatus.Sum(x => x.BillTotalAmountMoney);
+                reportRows[i, 3] = chargesByInspectorWithStatus.Count();
             }
-            return reportYears;
+            return reportRows;
         }
 
         public List<GISGMPObjectSummaryReportView> GISGMPChargeSummaryReport(DateTime beginDate, DateTime endDate)

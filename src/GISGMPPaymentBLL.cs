@@ -174,8 +174,8 @@ namespace IS.GTNExpert.BLL.GISGMP
                     if (GISGMPHelper.CheckVersionGisGmpFromVersionSmev(GISGMPModificationParam, true, false, false) ||
                          GISGMPHelper.CheckVersionGisGmpFromVersionSmev(GISGMPModificationParam, false, true, false) && quittanceList.Count>0)
                     {
-                        GISGMPCharge gISGMPCharge = gisgmpChargesDAO.GetByUIN(chargeIdentifier);
-                        gisgmpPaymentDAO.CheckLoadPaymentByPeriodForEPGU(gISGMPCharge, quittanceList, isEndStatusStatement);
+                        GISGMPCharge charge = gisgmpChargesDAO.GetByUIN(chargeIdentifier);
+                        gisgmpPaymentDAO.CheckLoadPaymentByPeriodForEPGU(charge, quittanceList, isEndStatusStatement);
                     }
                 }
                 catch (Exception exception)
@@ -195,25 +195,25 @@ namespace IS.GTNExpert.BLL.GISGMP
         public ResultSave LoadGISGMPPaymentByPayment(long importData_Id, string upi)
         {
             ResultSave result = new ResultSave();
-            ValidateResult valiadteResult = new ValidateResult();
+            ValidateResult validateResult = new ValidateResult();
 
             try
             {
-                valiadteResult = IdentifierVerifier.CheckUniquePaymentIdentifier(upi);
-                if (!valiadteResult.IsValidate)
+                validateResult = IdentifierVerifier.CheckUniquePaymentIdentifier(upi);
+                if (!validateResult.IsValidate)
                 {
-                    result.SetError(valiadteResult.Message);
+                    result.SetError(validateResult.Message);
                     return result;
                 }
 
                 // The client is created before the version check and closed when that check fails.
                 SMEVServiceClient smevServiceClient = new SMEVAgent().GetSMEVServiceClient();
 
-                valiadteResult = VersionVerifier.CheckServiceVersion();
-                if (!valiadteResult.IsValidate)
+                validateResult = VersionVerifier.CheckServiceVersion();
+                if (!validateResult.IsValidate)
                 {
                     smevServiceClient.Close();
-                    result.SetError(valiadteResult.Message);
+                    result.SetError(validateResult.Message);
                     return result;
                 }
 
@@ -241,7 +241,7 @@ namespace IS.GTNExpert.BLL.GISGMP
         public ResultSave LoadGISGMPPaymentByIdentityDocument(long importData_Id, string identityDocumentTypeNumber, string identityDocumentTypeCode)
         {
             ResultSave result = new ResultSave();
-            ValidateResult valiadteResult = new ValidateResult();
+            ValidateResult validateResult = new ValidateResult();
             try
             {
                 if (string.IsNullOrWhiteSpace(identityDocumentTypeNumber))
@@ -262,20 +262,20 @@ namespace IS.GTNExpert.BLL.GISGMP
                 // 643 is passed as the country code of the identifier.
                 string payerIdentifier = GISGMPHelper.GetPhysicalIdentifierDocument(identityDocumentTypeNumber, identityDocumentType, 643, Current.VersionGISGMP);
 
-                valiadteResult = IdentifierVerifier.CheckUniquePayerIdentifier(payerIdentifier);
-                if (!valiadteResult.IsValidate)
+                validateResult = IdentifierVerifier.CheckUniquePayerIdentifier(payerIdentifier);
+                if (!validateResult.IsValidate)
                 {
-                    result.SetError(valiadteResult.Message);
+                    result.SetError(validateResult.Message);
                     return result;
                 }
 
                 SMEVServiceClient smevServiceClient = new SMEVAgent().GetSMEVServiceClient();
 
-                valiadteResult = VersionVerifier.CheckServiceVersion();
-                if (!valiadteResult.IsValidate)
+                validateResult = VersionVerifier.CheckServiceVersion();
+                if (!validateResult.IsValidate)
                 {
                     smevServiceClient.Close();
-                    result.SetError(valiadteResult.Message);
+                    result.SetError(validateResult.Message);
                     return result;
                 }
 

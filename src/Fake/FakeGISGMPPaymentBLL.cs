@@ -17,7 +17,7 @@ namespace IS.GTNExpert.BLL.GISGMP.Fake
         /// <summary>
         /// Дао класс для Платеж ГИС ГМП
         /// </summary>
-        protected GISGMPPaymentDAO gisgmpPaymentnDAO;
+        protected GISGMPPaymentDAO gisgmpPaymentDAO;
 
         #region конструкторы
 
@@ -29,7 +29,7 @@ namespace IS.GTNExpert.BLL.GISGMP.Fake
         public FakeGISGMPPaymentBLL(List<Platform.Core.Data.UserRights> userRights, UnitOfWorkBase uow)
             : base(userRights, uow)
         {
-            gisgmpPaymentnDAO = new GISGMPPaymentDAO(uow);
+            gisgmpPaymentDAO = new GISGMPPaymentDAO(uow);
         }
         #endregion конструкторы
         /// <summary>
@@ -45,7 +45,7 @@ namespace IS.GTNExpert.BLL.GISGMP.Fake
             message = null;
             // The result is enumerated several times below; each Count() and First() may re-run
             // the lookup if it is lazy.
-            var gisgmpPaymentList = gisgmpPaymentnDAO.GetByUIP(uip);
+            var gisgmpPaymentList = gisgmpPaymentDAO.GetByUIP(uip);
             //если ничего не найдено - возращаем null
             if (gisgmpPaymentList.Count() == 0)
                 return null;
@@ -79,7 +79,7 @@ namespace IS.GTNExpert.BLL.GISGMP.Fake
         /// <param name="id">идентификатор платежа</param>
         public GISGMPPayment GetById(long id)
         {
-            return gisgmpPaymentnDAO.GetById(id);
+            return gisgmpPaymentDAO.GetById(id);
         }
     }
 }

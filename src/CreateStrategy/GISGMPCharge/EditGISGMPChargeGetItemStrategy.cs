@@ -37,10 +37,10 @@ namespace IS.GTNExpert.BLL.GISGMP.CreateStrategy.GISGMPCharge
             if (entity.ChangeStatus == "3" && item.ChangeStatus == "3")  // "3" - Аннулирование начисления
                 throw new Exception("Запрещено изменять аннулированные начисления." + Environment.NewLine +
                                     " Для изменения начисления снимите признак 'Аннулировано'.");
-            // Option 221 supplies the note passed to the status change; the stored status is
-            // passed so the DAO can compare old and new values.
-            string changeStatusNote = optionBLL.GetOptionString(221L);  // Заметка статуса "Аннулировано"
-            ((IGISGMPChargeDAO)dao).ChangeStatusBeforeSaving(item, changeStatusNote, entity.ChangeStatus);
+            // Option 221 holds the GIS GMP version, which decides the new status; the stored status
+            // is passed so the DAO can compare old and new values.
+            string versionGISGMP = optionBLL.GetOptionString(221L);  // Версия ГИС ГМП
+            ((IGISGMPChargeDAO)dao).ChangeStatusBeforeSaving(item, versionGISGMP, entity.ChangeStatus);
             // The loaded entity is returned while the status change was applied to the incoming
             // item.
             return entity;
