@@ -114,9 +114,9 @@ namespace IS.GTNExpert.BLL.GISGMP
                             if (charge != null)
                             {
                                 var resultCheckLoad = gisgmpPaymentDAO.CheckLoadPaymentByPeriod(charge, newPayment,ref checkResult);
-                                // Only a check result of 21 adds to the created count; the count
+                                // Only a paid check result adds to the created count; the count
                                 // grows by the number the check reports, not by one per loop.
-                                if (resultCheckLoad == 21)
+                                if (resultCheckLoad == GISGMPPaymentDAO.PaidStatusCode)
                                 {
                                     paymentsCreatedCount += (checkResult.CreatedPayment ?? 0);
                                 }

@@ -16,7 +16,7 @@ namespace IS.GTNExpert.DAL.GISGMP
         /// <summary>
         /// Статус заявления ЕПГУ "Оплачено"
         /// </summary>
-        private const int PaidStatusCode = 21;
+        public const int PaidStatusCode = 21;
 
         public GISGMPPaymentDAO(UnitOfWorkBase uow)
             : base(uow)
