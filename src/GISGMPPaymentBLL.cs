@@ -306,42 +306,40 @@ namespace IS.GTNExpert.BLL.GISGMP
         {
             string versionGISGMP = regionOptionDAO.Get(221L).ValueData;
 
-            if (GISGMPHelper.VersionCheckingForNewChangeScheme(versionGISGMP))
+            try
             {
-                try
+                if (GISGMPHelper.VersionCheckingForNewChangeScheme(versionGISGMP))
                 {
                     client.RequestPaymentsByPayment(payment_Id, Current.Inspector_Id);
+                    return;
                 }
-                finally
-                {
-                    client.Close();
-                }
-                return;
-            }
 
-            client.Close();
-            resultSave.SetError("Версия ГИС ГМП " + versionGISGMP + " не поддерживает метод запроса платежей по УИП.");
+                resultSave.SetError("Версия ГИС ГМП " + versionGISGMP + " не поддерживает метод запроса платежей по УИП.");
+            }
+            finally
+            {
+                client.Close();
+            }
         }
 
         protected void RequestPaymentsByPayerIdentifier(string payerIdentifier, ResultSave resultSave, SMEVServiceClient client)
         {
             string versionGISGMP = regionOptionDAO.Get(221L).ValueData;
 
-            if (GISGMPHelper.VersionCheckingForNewChangeScheme(versionGISGMP))
+            try
             {
-                try
+                if (GISGMPHelper.VersionCheckingForNewChangeScheme(versionGISGMP))
                 {
                     client.RequestPaymentsByPayerIdentifier(payerIdentifier, Current.Inspector_Id);
+                    return;
                 }
-                finally
-                {
-                    client.Close();
-                }
-                return;
-            }
 
-            client.Close();
-            resultSave.SetError("Версия ГИС ГМП " + versionGISGMP + " не поддерживает метод запроса платежей по документу, удостоверяющему личность.");
+                resultSave.SetError("Версия ГИС ГМП " + versionGISGMP + " не поддерживает метод запроса платежей по документу, удостоверяющему личность.");
+            }
+            finally
+            {
+                client.Close();
+            }
         }
 
         /// <summary>
